@@ -142,6 +142,8 @@ namespace KNmPcerdBD.Tests
             Assert.Equal(0, kactus.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
             Assert.Equal("pedro", ((object[])dataOut)[0]);
             host.Close();
+            Assert.Equal(1, kactus.ProgramLogin(new object[] { "pedro", "clave" }, out dataOut, out error));
+            Assert.NotEmpty(error);
         }
 
         [Fact]

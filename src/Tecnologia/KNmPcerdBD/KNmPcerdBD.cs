@@ -292,13 +292,13 @@ namespace KNmPcerdBD
             {
                 p_data_out = 0;
                 p_txtError = commEx.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException timeoutEx)
             {
                 p_data_out = 0;
                 p_txtError = timeoutEx.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
