@@ -10,7 +10,7 @@ namespace KNmPcerdBD
     [Guid("A4503E1A-CD37-4EA0-A0FB-0BE184BD42F8")]
     public interface IKNmPcerd
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -35,8 +35,8 @@ namespace KNmPcerdBD
         
         private string g_Txterror;
         
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_port;
 
         public KNmPcerd()
         {
@@ -44,18 +44,18 @@ namespace KNmPcerdBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }
         }
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_port = port;
 
-            com = new ServiceWrapper<KNmPcerdBD.ServiceReference.IKNmPcerdWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KNmPcerdBD.ServiceReference.IKNmPcerdWCF>(server, port).Channel;
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
