@@ -278,9 +278,8 @@ namespace KNmPcerdBD
             try
             {
                 g_data_in = p_data_in;
-                object[] data_in = (object[])p_data_in;
                 object[] data_out;
-                int result = com.ProgramLogin(data_in, out data_out, out p_txtError);
+                int result = com.ProgramLogin((object[])p_data_in, out data_out, out p_txtError);
                 p_data_out = data_out;
                 return result;
             }
@@ -308,21 +307,21 @@ namespace KNmPcerdBD
 
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] pDataIN2;
+            object[] data_in;
             if (pDataIN is System.DBNull)
             {
-                pDataIN2 = new object[1];
-                pDataIN2[0] = "";
+                data_in = new object[1];
+                data_in[0] = "";
             }
             else
             {
-                pDataIN2 = (object[])pDataIN;
+                data_in = (object[])pDataIN;
             }
             try
             {
-                object[] pDataOut;
-                int result = com.Generic(pDataIN2, out pDataOut);
-                pDataOUT = pDataOut;
+                object[] data_out;
+                int result = com.Generic(data_in, out data_out);
+                pDataOUT = data_out;
                 return result;
             }
             catch (FaultException ex)
@@ -395,10 +394,9 @@ namespace KNmPcerdBD
         {
             try
             {
-                object[] pArrPrograma2 = (object[])pArrPrograma;
-                object[] pDataOut;
-                com.BuscarPathProgramaArreglo(pArrPrograma2, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
-                pDataOUT = pDataOut;
+                object[] data_out;
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out data_out);
+                pDataOUT = data_out;
             }
             catch (FaultException ex)
             {
@@ -422,9 +420,7 @@ namespace KNmPcerdBD
         {
             try
             {
-                object[] parameters = (object[])pDataIN;
-                int result = com.GenerarRMT(parameters);
-                return result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -448,8 +444,7 @@ namespace KNmPcerdBD
         {
             try
             {
-                object[] pDatain2 = (object[])pDataIN;
-                com.AsignaEmpresa(pDatain2);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -473,10 +468,9 @@ namespace KNmPcerdBD
         {
             try
             {
-                object[] parameters = (object[])pDataIN;
-                object[] pDataOut;
-                int result = com.EjecutarSQL(parameters, out pDataOut, out pStError);
-                pDataOUT = pDataOut;
+                object[] data_out;
+                int result = com.EjecutarSQL((object[])pDataIN, out data_out, out pStError);
+                pDataOUT = data_out;
                 return result;
             }
             catch (FaultException ex)
@@ -486,19 +480,17 @@ namespace KNmPcerdBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object[] parameters = (object[])pDataIN;
-                object[] pDataOut;
-                int result = com.EjecutarSQL(parameters, out pDataOut, out pStError);
-                pDataOUT = pDataOut;
+                object[] data_out;
+                int result = com.EjecutarSQL((object[])pDataIN, out data_out, out pStError);
+                pDataOUT = data_out;
                 return result;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                object[] parameters = (object[])pDataIN;
-                object[] pDataOut;
-                int result = com.EjecutarSQL(parameters, out pDataOut, out pStError);
-                pDataOUT = pDataOut;
+                object[] data_out;
+                int result = com.EjecutarSQL((object[])pDataIN, out data_out, out pStError);
+                pDataOUT = data_out;
                 return result;
             }
             catch (Exception ex)
